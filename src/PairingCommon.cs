@@ -62,7 +62,7 @@ namespace WolverineV4ProPairingUtility
         }
 
         /// <summary>
-        /// The shouldClear argument is not read in this method.
+        /// When shouldClear is set, the old pairing info of both sides is cleared before the write.
         /// </summary>
         private static int RunOnePairingCycle(
             Common.VidPid donglevidpid,
@@ -100,6 +100,11 @@ namespace WolverineV4ProPairingUtility
 
             byte[] devicemacaddress;
             if (!TryGetValidAddress(devicehandle, out devicemacaddress))
+            {
+                return 0;
+            }
+
+            if (shouldClear && (!AirohaCommandLib.ClearPairingInfoWithRetry(donglehandle) || !AirohaCommandLib.ClearPairingInfoWithRetry(devicehandle)))
             {
                 return 0;
             }
