@@ -56,7 +56,7 @@ namespace WolverineV4ProPairingUtility
         {
             int eventType = (int)wParam.ToInt64();
             if (msg != WM_DEVICECHANGE || (eventType != DBT_DEVICEARRIVAL && eventType != DBT_DEVICEREMOVECOMPLETE)
-                || lParam == IntPtr.Zero || Marshal.ReadInt32(lParam, 4) != DBT_DEVTYP_DEVICEINTERFACE)
+                || Marshal.ReadInt32(lParam, 4) != DBT_DEVTYP_DEVICEINTERFACE)
             {
                 return;
             }
