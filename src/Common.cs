@@ -83,7 +83,8 @@ namespace WolverineV4ProPairingUtility
 
             /// <summary>
             /// Stops the service with this name or display name and waits until it has stopped; a
-            /// service that is not installed or not running is left alone.
+            /// service that is not installed or not running is left alone, and one that refuses to
+            /// stop (for example, access is denied) is passed over so the caller's next steps run.
             /// </summary>
             public void StopSvc(string name)
             {
@@ -94,12 +95,17 @@ namespace WolverineV4ProPairingUtility
                     return;
                 }
 
-                if (service.Status != ServiceControllerStatus.StopPending)
+                try
                 {
-                    service.Stop();
-                }
+                    if (service.Status != ServiceControllerStatus.StopPending)
+                    {
+                        service.Stop();
+                    }
 
-                service.WaitForStatus(ServiceControllerStatus.Stopped);
+                    service.WaitForStatus(ServiceControllerStatus.Stopped);
+                }
+                catch (InvalidOperationException)
+                { }
             }
         }
     }

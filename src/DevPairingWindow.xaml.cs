@@ -318,12 +318,13 @@ namespace WolverineV4ProPairingUtility
 
         /// <summary>
         /// Only a result of 1 counts as success. Any other value, including null (which converts to
-        /// 0), shows the failure window. Either way the result window replaces this one.
+        /// 0), or an error thrown by the pairing, shows the failure window. Either way the result
+        /// window replaces this one.
         /// </summary>
         private void Pairing_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             ispairing = false;
-            if (Convert.ToInt32(e.Result) == 1)
+            if (e.Error == null && Convert.ToInt32(e.Result) == 1)
             {
                 PairResultWindow pairResultWindow = new PairResultWindow();
                 pairResultWindow.PairResult = true;

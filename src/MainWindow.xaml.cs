@@ -50,8 +50,8 @@ namespace WolverineV4ProPairingUtility
         { }
 
         /// <summary>
-        /// Stops the listed services and then calls Common.CloseAnne. The first exception ends the
-        /// sequence, so every step after the failing one is skipped silently.
+        /// Stops the listed services and then calls Common.CloseAnne. A service that cannot be
+        /// stopped is passed over by StopSvc, so the later steps still run.
         /// </summary>
         private void Backgroundworkcloserazerapp_DoWork(object sender, DoWorkEventArgs e)
         {

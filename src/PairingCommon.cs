@@ -85,78 +85,87 @@ namespace WolverineV4ProPairingUtility
             IntPtr devicehandle = AirohaCommandLib.OpenDevice(
                 Convert.ToUInt16(devicevidpid.GetVID(), 16),
                 Convert.ToUInt16(devicevidpid.GetPID(), 16));
-            // The dongle handle stays open on this path and on the later failure returns.
             if (devicehandle == IntPtr.Zero)
             {
+                AirohaCommandLib.CloseHandle(donglehandle);
                 return -2;
             }
 
-            byte[] donglemacaddress;
-            // An all-zero address counts as a failure, the same as a failed read.
-            if (!TryGetValidAddress(donglehandle, out donglemacaddress))
+            // Both handles are closed on every return from here on.
+            try
             {
-                return 0;
-            }
+                byte[] donglemacaddress;
+                // An all-zero address counts as a failure, the same as a failed read.
+                if (!TryGetValidAddress(donglehandle, out donglemacaddress))
+                {
+                    return 0;
+                }
 
-            byte[] devicemacaddress;
-            if (!TryGetValidAddress(devicehandle, out devicemacaddress))
-            {
-                return 0;
-            }
+                byte[] devicemacaddress;
+                if (!TryGetValidAddress(devicehandle, out devicemacaddress))
+                {
+                    return 0;
+                }
 
-            if (shouldClear && (!AirohaCommandLib.ClearPairingInfoWithRetry(donglehandle) || !AirohaCommandLib.ClearPairingInfoWithRetry(devicehandle)))
-            {
-                return 0;
-            }
+                if (shouldClear && (!AirohaCommandLib.ClearPairingInfoWithRetry(donglehandle) || !AirohaCommandLib.ClearPairingInfoWithRetry(devicehandle)))
+                {
+                    return 0;
+                }
 
-            if (!PairAndVerify(donglehandle, devicehandle, donglemacaddress, devicemacaddress, payload, devtype))
-            {
-                return 0;
-            }
+                if (!PairAndVerify(donglehandle, devicehandle, donglemacaddress, devicemacaddress, payload, devtype))
+                {
+                    return 0;
+                }
 
-            if (!shouldReboot)
-            {
+                if (!shouldReboot)
+                {
+                    return 1;
+                }
+
+                // Listeners are told the devices are going away before the reboot commands, since both
+                // will drop off the bus.
+                NotifyRebootDeviceState(RebootDeviceState.Unplugged);
+
+                if (!AirohaCommandLib.RebootWinonaT1(donglehandle))
+                {
+                    return 0;
+                }
+
+                if (!AirohaCommandLib.RebootWinonaT1(devicehandle))
+                {
+                    return 0;
+                }
+
+                // Gives both sides time to leave the bus before reopening, so the reopen does not hit
+                // the pre-reboot device.
+                Thread.Sleep(2000);
+
+                // Up to 20 tries at 300 ms, about 6 seconds per side after the 2-second pause.
+                IntPtr newdonglehandle = OpenDeviceWithRetry(donglevidpid, retryCount: 20, intervalMs: 300);
+                if (newdonglehandle == IntPtr.Zero)
+                {
+                    return 0;
+                }
+                // The reopened handle only proves the device came back and is closed at once.
+                AirohaCommandLib.CloseHandle(newdonglehandle);
+
+                IntPtr newdevicehandle = OpenDeviceWithRetry(devicevidpid, retryCount: 20, intervalMs: 300);
+                if (newdevicehandle == IntPtr.Zero)
+                {
+                    return 0;
+                }
+                AirohaCommandLib.CloseHandle(newdevicehandle);
+
+                // Plugged is raised only after both sides reopen; a failed reopen leaves listeners at
+                // Unplugged.
+                NotifyRebootDeviceState(RebootDeviceState.Plugged);
                 return 1;
             }
-
-            // Listeners are told the devices are going away before the reboot commands, since both
-            // will drop off the bus.
-            NotifyRebootDeviceState(RebootDeviceState.Unplugged);
-
-            if (!AirohaCommandLib.RebootWinonaT1(donglehandle))
+            finally
             {
-                return 0;
+                AirohaCommandLib.CloseHandle(donglehandle);
+                AirohaCommandLib.CloseHandle(devicehandle);
             }
-
-            if (!AirohaCommandLib.RebootWinonaT1(devicehandle))
-            {
-                return 0;
-            }
-
-            // Gives both sides time to leave the bus before reopening, so the reopen does not hit
-            // the pre-reboot device.
-            Thread.Sleep(2000);
-
-            // Up to 20 tries at 300 ms, about 6 seconds per side after the 2-second pause.
-            IntPtr newdonglehandle = OpenDeviceWithRetry(donglevidpid, retryCount: 20, intervalMs: 300);
-            if (newdonglehandle == IntPtr.Zero)
-            {
-                return 0;
-            }
-            // The reopened handle only proves the device came back and is closed at once.
-            AirohaCommandLib.CloseHandle(newdonglehandle);
-
-            IntPtr newdevicehandle = OpenDeviceWithRetry(devicevidpid, retryCount: 20, intervalMs: 300);
-            if (newdevicehandle == IntPtr.Zero)
-            {
-                return 0;
-            }
-            AirohaCommandLib.CloseHandle(newdevicehandle);
-
-            // Plugged is raised only after both sides reopen; a failed reopen leaves listeners at
-            // Unplugged.
-            NotifyRebootDeviceState(RebootDeviceState.Plugged);
-            return 1;
         }
 
         /// <summary>

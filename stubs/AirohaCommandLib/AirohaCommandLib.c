@@ -5,6 +5,8 @@
 #include <stdint.h>
 #include <string.h>
 
+void TakeHandle(void); /* from the kernel32 stand-in */
+
 #define MAX_DEVICES 8
 #define SLOT_COUNT 256
 #define SLOT_SIZE 255
@@ -40,7 +42,10 @@ static device *from_handle(void *handle)
 void *Open(unsigned short vid, unsigned short pid)
 {
     device *d = find(vid, pid);
-    return d && d->plugged ? (void *)(intptr_t)(d - devices + 1) : NULL;
+    if (!d || !d->plugged)
+        return NULL;
+    TakeHandle();
+    return (void *)(intptr_t)(d - devices + 1);
 }
 
 int GetWinonaT1DeviceAddress(void *handle, unsigned char *key, unsigned char len)

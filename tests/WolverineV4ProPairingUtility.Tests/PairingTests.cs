@@ -18,6 +18,9 @@ namespace WolverineV4ProPairingUtility.Tests
 
         [DllImport("AirohaCommandLib.dll")]
         public static extern bool UnplugDevice(ushort vid, ushort pid);
+
+        [DllImport("kernel32.dll")]
+        public static extern int OpenHandleCount();
     }
 
     [Collection("Device stand-in")]
@@ -67,7 +70,7 @@ namespace WolverineV4ProPairingUtility.Tests
             var states = new List<RebootDeviceState>();
             Action<RebootDeviceState> record = states.Add;
             PairingCommon.RebootDeviceStateChanged += record;
-            int result;
+            int result, handles = UsbPort.OpenHandleCount();
             try
             {
                 result = Pair();
@@ -78,6 +81,7 @@ namespace WolverineV4ProPairingUtility.Tests
             }
 
             Assert.Equal(1, result);
+            Assert.Equal(handles, UsbPort.OpenHandleCount());
             var payloads = new List<byte[]>();
             foreach (byte devtype in new byte[] { 8, 0x0a })
             {
@@ -102,6 +106,7 @@ namespace WolverineV4ProPairingUtility.Tests
         {
             UsbPort.UnplugDevice(Vid, DonglePid);
             UsbPort.PlugDevice(Vid, ControllerPid, ControllerAddress);
+            int handles = UsbPort.OpenHandleCount();
             Assert.Equal(-1, Pair());
 
             UsbPort.PlugDevice(Vid, DonglePid, DongleAddress);
@@ -111,6 +116,7 @@ namespace WolverineV4ProPairingUtility.Tests
             UsbPort.PlugDevice(Vid, DonglePid, new byte[6]);
             UsbPort.PlugDevice(Vid, ControllerPid, ControllerAddress);
             Assert.Equal(0, Pair());
+            Assert.Equal(handles, UsbPort.OpenHandleCount());
         }
     }
 
