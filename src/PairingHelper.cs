@@ -121,7 +121,7 @@ namespace WolverineV4ProPairingUtility
 
             bool allZero = true;
             bool allOne = true;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < UNIAA_LEN; i++)
             {
                 if (arr[i] != 0x00)
                 {
@@ -151,7 +151,7 @@ namespace WolverineV4ProPairingUtility
 
             // Masks are 0x3F, 0x7E, 0xFC; a byte with six equal adjacent bits is rejected, such as
             // 0x3F or 0x40.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < UNIAA_LEN; i++)
             {
                 for (int n = 0; n < 3; n++)
                 {
@@ -167,7 +167,7 @@ namespace WolverineV4ProPairingUtility
             // Counts bit changes inside each byte, at most 7 per byte and 28 in total; more than
             // 24 is rejected.
             int counter = 0;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < UNIAA_LEN; i++)
             {
                 for (int n = 0; n < 7; n++)
                 {
