@@ -83,7 +83,7 @@ namespace WolverineV4ProPairingUtility
             set
             {
                 complete = value;
-                if (complete && value)
+                if (complete)
                     checkcircle.Visibility = System.Windows.Visibility.Visible;
                 else
                     checkcircle.Visibility = System.Windows.Visibility.Hidden;
